@@ -16,6 +16,11 @@ public class EducatorSeat : Destination
     public Room room;
     private float subjectStartTime;
 
+    void Start()
+    {
+        room = GetComponentInParent<Room>();
+    }
+
     //turns the Actor out of the EducatorSeat.
     public void LeaveClass(ActorPath destinationToGo)
     {
@@ -33,7 +38,7 @@ public class EducatorSeat : Destination
 
     //triggered onReached from the Actor
     //Device an Animation for the Educator
-    public void onReached(Actor actor)
+    public override void onReached(Actor actor)
     {
         Debug.Log("Reached edSeat");
         anim = gameObject.GetComponent<Animation>();

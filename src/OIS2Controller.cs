@@ -1,5 +1,4 @@
 using UnityEngine;
-using SharpConfig;
 
 public class OIS2Controller : MonoBehaviour
 {

@@ -45,17 +45,80 @@ public class Weekday
     public string code;
 }
 
+[Serializable]
+public class AcademicYearData
+{
+    public TimetableYear academic_year;
+}
+
+[Serializable]
+public class CourseData
+{
+    public CourseInfo info;
+    public List<CourseEvents> events;
+}
+
+[Serializable]
+public class CourseInfo
+{
+    public CourseTitle title;
+    public string course_version_uuid;
+}
+
+[Serializable]
+public class CourseTitle
+{
+    public string en;
+    public string et;
+}
+
+[Serializable]
+public class CourseEvents
+{
+    public EventLocation location;
+    public EventTime time;
+    public List<string> group_uuids;
+    public EventType event_type;
+}
+
+[Serializable]
+public class EventLocation
+{
+    public string address;
+}
+
+[Serializable]
+public class EventTime
+{
+    public string begin_time;
+    public Weekday weekday;
+}
+
+[Serializable]
+public class EventType
+{
+    public string code;
+}
+
+[Serializable]
+public class CourseGroups
+{
+    public List<CourseGroup> groups;
+}
+
+[Serializable]
+public class CourseGroup
+{
+    public int current_size;
+}
+
 public class OIS2Listener : MonoBehaviour 
 {
     private List<Subject> eventsInBuilding;
     public AcademicYearData academicYear;
     private string address;
-    /// <summary>
-    /// Field initializers run when the component is constructed, where
-    /// Application.streamingAssetsPath may not be callable.
-    /// </summary>
-    private string timetablepath = Application.streamingAssetsPath + "/timetable_new2.json";
-    string URL = "https://timetable-api.example/";
+    private string timetablepath;
+    public string URL = "https://timetable-api.example/";
 
     public void updateCoursesInBuilding(string address) {
         eventsInBuilding = new List<Subject>();
@@ -181,6 +244,8 @@ public class OIS2Listener : MonoBehaviour
         Debug.Log(JsonUtility.ToJson(timetable));
         // Overwrites the whole file each run; it is written only after every registration request
         // has finished.
+        timetablepath = Application.streamingAssetsPath + "/timetable_new2.json";
+        Directory.CreateDirectory(Application.streamingAssetsPath);
         File.WriteAllText(timetablepath, JsonUtility.ToJson(timetable));
         Debug.Log("Timetable file update completed");
     }

@@ -15,3 +15,8 @@ public class PostManData
     public Data data;
     public string channel;
 }
+
+[Serializable]
+public class Data
+{
+}

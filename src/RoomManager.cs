@@ -298,22 +298,23 @@ public class RoomManager : MonoBehaviour
     //Place actor to teachers seat if one exists and hasn't yet been taken.
     public ActorPath GiveEducatorPosition(Destination A, Destination B, Actor actor)
     {
-        Room room = B.GetComponent<Room>();
-        if (room == null || !room.isEducatorComing())
+        // B is the room's waypoint, a child of the room.
+        Room room = B.GetComponentInParent<Room>();
+        if (room == null || room.educatorSeat == null || room.educatorSeat.educator != null)
         {
-            return A.getPathToB(getRandomDespawn()); //have to send it somewhere or else it just stops
+            return A.getPathToB(getRandomDespawn()); //no free seat: have to send it somewhere or else it just stops
         }
 
-        // Claims the educator seat, so later actors see isEducatorComing as false.
+        // Claims the educator seat, so isEducatorComing is true until the educator stands there.
         room.educatorSeat.educator = actor;
-        return A.getPathToB(B);
+        return A.getPathToB(room.educatorSeat);
     }
 
 	//used for data collecting purposes only
     public void WriteResult(float secDifference, string nameOfDestination)
     {
         // Appends one line per call to the file under the data folder.
-        string path = Application.dataPath+"\\Data\\time.txt";
+        string path = Application.dataPath+"/Data/time.txt";
 
         //Write some text to the time.txt
         StreamWriter writer = new StreamWriter(path, true);

@@ -23,7 +23,7 @@ public class ScheduleChecking : MonoBehaviour
 
         // Keys are room object names, values are start times as "HH:mm" for today's weekday only;
         // the dictionary is loaded once at start and is empty if the file is missing.
-        roomToDate = RST.FileReader(Application.dataPath + "\\data\\timetable.json");
+        roomToDate = RST.FileReader(Application.dataPath + "/data/timetable.json");
 
         initSpawns();
 
@@ -91,6 +91,7 @@ public class ScheduleChecking : MonoBehaviour
 
 
         spawnedEducator.GetComponent<Actor>().setPath(path);
+        spawnedEducator.GetComponent<Actor>().goToNextDestination(false);
     }
 
     public Destination returnRandomSpawnPoint()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 [Serializable]
 public class Coord
@@ -13,4 +14,22 @@ public class Clouds
     /// WeatherLoad dims the sun by this value divided by 200.
     /// </summary>
     public int all;
+}
+[Serializable]
+public class Weather
+{
+    public int id;
+    public string icon;
+}
+[Serializable]
+public class Main
+{
+    public float temp;
+}
+[Serializable]
+public class WeatherJson
+{
+    public List<Weather> weather;
+    public Main main;
+    public Clouds clouds;
 }

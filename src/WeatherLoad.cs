@@ -297,13 +297,14 @@ public class WeatherLoad : MonoBehaviour
 
     IEnumerator ChangeClouds(float start,float end) {
         float progress = 0;
-        float increment = 0;
+        float increment = 0.1f;
         while (progress < 1) { 
 
             sun.intensity = Mathf.Lerp(start, end, progress);
             progress += increment;
             yield return new WaitForSeconds(1);  
         }
+        sun.intensity = end;
         yield return true;
     }
 
