@@ -67,7 +67,7 @@ namespace UnityEngine
 
         /// <summary>Set by the host; the persistent and streaming-assets folders lie below it.</summary>
         public static string dataPath { get { return data; } set { data = Path.GetFullPath(value); } }
-        public static string persistentDataPath { get { return Path.Combine(data, "Persistent"); } }
+        public static string persistentDataPath { get { return Directory.CreateDirectory(Path.Combine(data, "Persistent")).FullName; } }
         public static string streamingAssetsPath { get { return Path.Combine(data, "StreamingAssets"); } }
 
         internal static void log(object message, LogType type)
