@@ -173,13 +173,12 @@ public class WeatherMaterial : MonoBehaviour
         Material[] mats2;
         do
         {
-            // Caps are fixed at 0.5 water level and 0.8 rain intensity.
-            mats = rainyMaterials.Where(mat => mat.GetFloat("_WaterLevel") < 0.5).ToArray();
+            mats = rainyMaterials.Where(mat => mat.GetFloat("_WaterLevel") < maxWater).ToArray();
             foreach (var mat in mats)
             {
                 mat.SetFloat("_WaterLevel", mat.GetFloat("_WaterLevel") + rate);
             }
-            mats2 = rainyMaterials.Where(mat => mat.GetFloat("_RainIntensity") < 0.8).ToArray();
+            mats2 = rainyMaterials.Where(mat => mat.GetFloat("_RainIntensity") < maxRainIntensity).ToArray();
             foreach (var mat in mats2)
             {
                 mat.SetFloat("_RainIntensity", mat.GetFloat("_RainIntensity") + rate);
