@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -34,8 +35,13 @@ public class TimetableTests : SceneTest
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         var entry = Assembly.Load("TimetableApi").EntryPoint;
+        // Ready once it says it listens: a connection made while HttpListener starts can crash it.
+        var said = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(said));
         new Thread(() => entry.Invoke(null, new object[] { new[] { port.ToString(), file } })) { IsBackground = true }.Start();
-        Assert.True(SpinWait.SpinUntil(() => { try { new TcpClient("127.0.0.1", port).Dispose(); return true; } catch (SocketException) { return false; } }, 10000));
+        Assert.True(SpinWait.SpinUntil(() => said.ToString().Contains("listening"), 10000));
+        Console.SetOut(console);
 
         options.timetableUrl = "http://127.0.0.1:" + port + "/";
         startScene();
