@@ -65,6 +65,9 @@ public class PeopleTests : SceneTest
         Assert.Equal(0, room("1004").numberOfActorsMovingToTheirSeats());
         Assert.All(seats, s => Assert.False(s.actor.gameObject.activeSelf));
         Assert.All(seats, s => Assert.True(s.transform.GetChild(0).gameObject.activeSelf));
+        // Seated people emote now and then; empty seats do not.
+        Assert.Contains(seats, s => s.GetComponent<Animator>().GetBool("Emote"));
+        Assert.DoesNotContain(room("1004").freeSeats, s => s.GetComponent<Animator>().GetBool("Emote"));
         // Up a stair to the second floor.
         var upstairs = room("2030").getSeatsWhereStudentsAreSitting();
         Assert.Equal(5, upstairs.Count);
@@ -185,6 +188,7 @@ public class PeopleTests : SceneTest
         Assert.False(group.gameObject.activeSelf);
         Assert.False(first.gameObject.activeSelf);
         Assert.Same(GameObject.Find("Actors").transform, first.transform.parent);
+        Assert.True(ActorPool.instance.instantiateActor(Vector3.zero, Quaternion.identity).navMeshAgent.enabled);
     }
 
     [Fact]
@@ -226,6 +230,7 @@ public class PeopleTests : SceneTest
         Engine.Press("F3");
         Engine.Step(0.05f);
         Assert.True(lamps[0].IsOn);
+        Assert.True(lamps[0].GetComponent<Light>().enabled);
         Assert.False(lamps[1].IsOn);
         Engine.Advance(0.6f);
         Assert.False(lamps[0].IsOn);
