@@ -36,7 +36,6 @@ namespace UnityEngine.AI
         [System.NonSerialized] int next;
 
         public bool pathPending { get { return false; } }
-        public bool hasPath { get { return corners != null; } }
 
         public float remainingDistance
         {

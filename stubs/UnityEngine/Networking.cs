@@ -38,9 +38,7 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public bool isNetworkError { get; private set; }
-        public bool isHttpError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -74,10 +72,8 @@ namespace UnityEngine.Networking
                         message.Headers.TryAddWithoutValidation(header.Key, header.Value);
                     }
                     var response = await client.SendAsync(message);
-                    responseCode = (long)response.StatusCode;
                     downloadHandler.text = await response.Content.ReadAsStringAsync();
-                    isHttpError = responseCode >= 400;
-                    if (isHttpError) error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
+                    if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
                 catch (Exception e)
                 {

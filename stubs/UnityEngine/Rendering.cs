@@ -92,7 +92,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0; }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
-        public Texture GetTexture(string name) { Texture t; return textures.TryGetValue(name, out t) ? t : null; }
     }
 
     public class ParticleSystem : Component
@@ -156,13 +155,6 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-
-        public void SetPixel(int x, int y, Color c)
-        {
-            if (pixels == null) pixels = new byte[width * height * 4];
-            int i = (y * width + x) * 4;
-            pixels[i] = (byte)(c.r * 255); pixels[i + 1] = (byte)(c.g * 255); pixels[i + 2] = (byte)(c.b * 255); pixels[i + 3] = (byte)(c.a * 255);
-        }
 
         /// <summary>Copies the given block of RenderTexture.active to (destX, destY).</summary>
         public void ReadPixels(Rect source, int destX, int destY)
