@@ -51,7 +51,8 @@ public static class Program
         while (true)
         {
             string command;
-            while (Time.time >= waitUntil && lines.TryTake(out command))
+            // As in Unity, no input reaches a component before the first frame (Awake and Start) has run.
+            while (Time.frameCount > 0 && Time.time >= waitUntil && lines.TryTake(out command))
             {
                 command = command.Trim();
                 if (command == "quit") return 0;

@@ -104,7 +104,8 @@ public static class Scene
         save.target = new RenderTexture(64, 64, 0);
         save.mat = new Material(Shader.Find("Weather/SnowDepth"));
 
-        make("Clock", Vector3.zero).AddComponent<TimeDate>().tekst = text("Clock");
+        var clock = text("Clock");
+        clock.gameObject.AddComponent<TimeDate>().tekst = clock;
         weather.degrees = text("Degrees");
         var subject = text("SubjectText").gameObject;
         text("RoomLabel").gameObject.AddComponent<roomTextSize>().subject = subject;

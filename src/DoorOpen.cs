@@ -41,11 +41,11 @@ public class DoorOpen : MonoBehaviour
 
     private IEnumerator tryToCloseTheDoor()
     {
-        // Keeps waiting until openTime seconds have passed since the last openTheDoor call. The
-        // wait equals the time already elapsed, e.g. 1 second elapsed gives a 1 second wait.
+        // Keeps waiting until openTime seconds have passed since the last openTheDoor call. Each
+        // wait is the time still to go, e.g. 1 second elapsed of 3 gives a 2 second wait.
         while(Time.time - currentOpenTime < openTime)
         {
-            yield return new WaitForSeconds(Time.time - currentOpenTime);
+            yield return new WaitForSeconds(openTime - (Time.time - currentOpenTime));
         }
 
        closeTheDoor();

@@ -223,13 +223,12 @@ public class OIS2Listener : MonoBehaviour
 
                     if(groups != null)
                     {
-                        // The same Subject instance is added once per group and its students is
-                        // overwritten each time, so every entry for it holds the last group's
-                        // size.
+                        // One entry per group: each its own copy of the event with that group's size.
                         foreach(CourseGroup singleGroup in groups.groups)
                         {
-                            sub.students = singleGroup.current_size;
-                            timetable.Add(sub);
+                            Subject groupSub = JsonUtility.FromJson<Subject>(JsonUtility.ToJson(sub));
+                            groupSub.students = singleGroup.current_size;
+                            timetable.Add(groupSub);
                         }
                     }
                     

@@ -121,9 +121,12 @@ public class PeopleTests : SceneTest
         Engine.Advance(0.5f);
         Assert.NotEqual(at, actor.transform.position);
         Assert.True(door.GetComponent<Animator>().GetBool("Open"));
-        Engine.Advance(door.openTime - 1);
+        // A later call extends it: the door closes openTime after the last call, not later.
+        Engine.Advance(1);
+        door.openTheDoor();
+        Engine.Advance(door.openTime - 0.25f);
         Assert.True(door.opened);
-        Engine.Advance(1.5f);
+        Engine.Advance(0.5f);
         Assert.False(door.opened);
         Assert.True(door.GetComponent<Animator>().GetBool("Close"));
     }

@@ -18,7 +18,7 @@ public class TimetableTests : SceneTest
     [Fact]
     public void TheBuildingsEventsAreDownloadedAndWritten()
     {
-        var kept = new (int i, int day, string room, string start, int[] sizes)[] { (0, 1, "1037", "08:15", new[] { 12 }), (99, 2, "2030", "10:15", new[] { 20 }), (104, 5, "1037", "14:15", new[] { 7 }), (120, 6, "1037", "16:15", new[] { 9 }) };
+        var kept = new (int i, int day, string room, string start, int[] sizes)[] { (0, 1, "1037", "08:15", new[] { 42, 18 }), (99, 2, "2030", "10:15", new[] { 20 }), (104, 5, "1037", "14:15", new[] { 7 }), (120, 6, "1037", "16:15", new[] { 9 }) };
         var timetables = Enumerable.Range(0, 130).Select(i => new
         {
             uuid = "t" + i,
@@ -48,7 +48,8 @@ public class TimetableTests : SceneTest
         Assert.True(Frames.Until(() => File.Exists(written)));
         var timetable = JsonUtility.FromJson<TimetableJson>(File.ReadAllText(written));
         var found = Enumerable.Range(1, 5).SelectMany(d => timetable.getDayByNumber(d).Rooms.SelectMany(r => r.subjects.Select(s => (d, r.Id, s.start, s.en, s.et, s.students))));
-        var expected = kept.Take(3).Select(k => (k.day, "Sample Street 2 - " + k.room, k.start, "C" + k.i, "K" + k.i, k.sizes.Sum()));
+        // One entry per registration group, each with that group's size.
+        var expected = kept.Take(3).SelectMany(k => k.sizes.Select(n => (k.day, "Sample Street 2 - " + k.room, k.start, "C" + k.i, "K" + k.i, n)));
         Assert.Equal(expected.OrderBy(e => e), found.OrderBy(f => f));
     }
 
