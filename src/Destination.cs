@@ -198,6 +198,11 @@ public class Destination : MonoBehaviour
     {
         //starts to make a new path from this destination
         ActorPath path = new ActorPath();
+        // No seat (a full room): like a null destination in getFromPaths, a despawn on this floor.
+        if (B == null)
+        {
+            B = RoomManager.instance.GetRandomRemoveRoomOnFloor(floor);
+        }
 
         //add waypoints if necessary and the endpoint for the path
         AddPathStart(path);

@@ -40,7 +40,7 @@ public class Room : MonoBehaviour
     }
     
     /// <summary>
-    /// Returns null when the room is full. Callers building paths must cope with a null seat.
+    /// Returns null when the room is full; a path to a null seat leads to a despawn instead.
     /// </summary>
     public Seat setSeatForActor(Actor a)
     {
@@ -48,8 +48,8 @@ public class Room : MonoBehaviour
         if (seat != null)
         {
             seat.bookSeatForActor(a);
+            takenSeats.Add(seat);
         }
-        takenSeats.Add(seat);
        
         return seat;
     }

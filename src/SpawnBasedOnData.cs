@@ -113,7 +113,12 @@ public class SpawnBasedOnData : MonoBehaviour
 
     public void Refactor(int amount, string nameOfRoom)
     {
-        Calculations(amount, GameObject.Find(nameOfRoom).GetComponent<Room>());
+        // A name with no room in the scene is passed over, so the other counts of the tick still apply.
+        GameObject roomObject = GameObject.Find(nameOfRoom);
+        if (roomObject != null && roomObject.GetComponent<Room>() != null)
+        {
+            Calculations(amount, roomObject.GetComponent<Room>());
+        }
     }
 
     private void Calculations(int amount, Room destination)

@@ -23,7 +23,8 @@ static class Frames
 
 public class FeedTests : SceneTest
 {
-    const string building = "{\"channel\":\"building\",\"data\":{\"a\":{\"name\":\"1004\",\"humanCount\":\"8\"},\"b\":{\"name\":\"2030\",\"humanCount\":\"5\"}}}";
+    // A room that the scene does not have comes first; the others still apply.
+    const string building = "{\"channel\":\"building\",\"data\":{\"z\":{\"name\":\"9999\",\"humanCount\":\"3\"},\"a\":{\"name\":\"1004\",\"humanCount\":\"8\"},\"b\":{\"name\":\"2030\",\"humanCount\":\"5\"}}}";
 
     [Fact]
     public void ServerMessagesReachTheirObserversAndSpawnPeople()

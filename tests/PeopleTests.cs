@@ -108,6 +108,21 @@ public class PeopleTests : SceneTest
     }
 
     [Fact]
+    public void peopleBeyondTheSeatsGoToDespawnsAndTheRoomStillEmpties()
+    {
+        startScene();
+        int seats = room("1004").freeSeats.Count;
+        setCount("1004", seats + 5);
+        Assert.Equal(seats, room("1004").actorsInRoom());
+        Assert.Equal(0, room("1004").numberOfActorsMovingToTheirSeats());
+        // The five without a seat have returned to the pool; the seated ones are hidden.
+        Assert.All(pooled, t => Assert.False(t.gameObject.activeSelf));
+        setCount("1004", 0);
+        Assert.Equal(0, room("1004").actorsInRoom());
+        Assert.DoesNotContain(logs, l => l.Contains("Exception"));
+    }
+
+    [Fact]
     public void doorOpensForPeopleWhoWaitForItAndClosesAfterOpenTime()
     {
         startScene();
