@@ -8,7 +8,8 @@ public class OIS2Controller : MonoBehaviour
     void Start()
     {
         ois2Listener = GetComponent<OIS2Listener>();
-        // Only events whose location address contains this string are kept.
+        // Only events whose location address contains this string, and not as the start of a longer
+        // street number, are kept.
         ois2Listener.updateCoursesInBuilding("Sample Street 2");
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -131,7 +132,7 @@ public class OIS2Listener : MonoBehaviour
         using (UnityWebRequest webRequest = UnityWebRequest.Get(URL + "api/academic/year"))
         {
             yield return webRequest.SendWebRequest();
-            if (webRequest.isNetworkError)
+            if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 Debug.Log("Couldnt get academic year info: " + webRequest.error);
             }
@@ -152,22 +153,23 @@ public class OIS2Listener : MonoBehaviour
         {
             YearData body = SetTimetablePostRequestBody(courseGettingIndex, batchSize);
             UnityWebRequest request = SetRequestSettings(body);
-            // Advances before the request is sent, so a failed batch is skipped and the next loop
-            // asks for the following 100.
+            // The next loop asks for the following 100.
             courseGettingIndex = courseGettingIndex + batchSize;
 
             yield return request.SendWebRequest();
-            // On a network error the loop does not stop; only an empty batch ends it, so a server
-            // that keeps failing keeps it going forever.
-            if (request.isNetworkError)
+            // A failed batch ends the download, so no timetable with a batch missing is saved.
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log("Error near getting courses: " + request.error);
+                request.Dispose();
+                yield break;
             }
             else
             {
                 // JsonUtility cannot parse a top-level JSON array, so the response is wrapped as
                 // the "array" field of Timetables.
                 Timetables timetable = JsonUtility.FromJson<Timetables>("{ \"array\": " + request.downloadHandler.text + "}");
+                request.Dispose();
                 filterCourses(timetable.array);
 
                 if (timetable.array.Count == 0)
@@ -190,9 +192,9 @@ public class OIS2Listener : MonoBehaviour
             {
                 foreach(CourseEvents e in course.events)
                 {
-                    // Substring match, so any address that contains the building string counts,
-                    // including longer street numbers.
-                    if(e.location.address != null && e.location.address.Contains(address))
+                    // Any address that contains the building string counts, but not a longer street
+                    // number that starts with the same digits.
+                    if(e.location.address != null && Regex.IsMatch(e.location.address, Regex.Escape(address) + @"(?!\d)"))
                     {
                         addEventToList(e, course);
                     }
@@ -213,7 +215,7 @@ public class OIS2Listener : MonoBehaviour
             using (UnityWebRequest webRequest = UnityWebRequest.Get(URL + "api/registrations/courses/" + sub.course_version_uuid))
             {
                 yield return webRequest.SendWebRequest();
-                if (webRequest.isNetworkError)
+                if (webRequest.isNetworkError || webRequest.isHttpError)
                 {
                     Debug.Log("Couldnt get academic year info: " + webRequest.error);
                 }

@@ -54,6 +54,39 @@ public class TimetableTests : SceneTest
     }
 
     [Fact]
+    public void AFailingBatchEndsTheDownloadAndNothingIsWritten()
+    {
+        // Answers the academic year, then drops every other connection unanswered: a network error.
+        var server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        int batches = 0;
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                    using (var client = server.AcceptTcpClient())
+                    {
+                        var stream = client.GetStream();
+                        if (!new StreamReader(stream).ReadLine().StartsWith("GET /api/academic/year")) { Interlocked.Increment(ref batches); continue; }
+                        string body = "{\"academic_year\":{\"code\":\"2026\"}}";
+                        var answer = System.Text.Encoding.UTF8.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
+                        stream.Write(answer, 0, answer.Length);
+                    }
+            }
+            catch (SocketException) { }
+        }) { IsBackground = true }.Start();
+
+        options.timetableUrl = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/";
+        startScene();
+        Assert.True(Frames.Until(() => logged("Error near getting courses")));
+        for (int i = 0; i < 50; i++) { Engine.Step(0.05f); Thread.Sleep(10); }
+        Assert.Equal(1, batches);
+        Assert.False(File.Exists(written));
+        server.Stop();
+    }
+
+    [Fact]
     public void WithoutServerNothingIsWritten()
     {
         startScene();

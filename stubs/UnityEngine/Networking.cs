@@ -38,6 +38,8 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
         public bool isNetworkError { get; private set; }
+        /// <summary>The server answered with a status of 400 or above.</summary>
+        public bool isHttpError { get; private set; }
         public string error { get; private set; }
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
@@ -73,6 +75,7 @@ namespace UnityEngine.Networking
                     }
                     var response = await client.SendAsync(message);
                     downloadHandler.text = await response.Content.ReadAsStringAsync();
+                    isHttpError = (int)response.StatusCode >= 400;
                     if (!response.IsSuccessStatusCode) error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
                 catch (Exception e)
