@@ -15,6 +15,7 @@ public class SunColor : MonoBehaviour
     /// </summary>
     string formatString = "HH'*'mm'*'ss";
     DateTime CompareTimeNow;
+    DateTime CompareTimeBefore;
     DateTime CompareTime_9_00;
     DateTime CompareTime_18_00;
     TimeSpan time;
@@ -35,6 +36,7 @@ public class SunColor : MonoBehaviour
         string _18_00 = "18*00*00";
         CompareTime_9_00 = DateTime.ParseExact(_9_00, formatString, null);
         CompareTime_18_00 = DateTime.ParseExact(_18_00, formatString, null);       
+        CompareTimeNow = _timeManager.GetTime();
     }
 
     // Update is called once per frame
@@ -69,10 +71,12 @@ public class SunColor : MonoBehaviour
         }
 
         string _string = hours + "*" + minutes + "*" + seconds;
+        CompareTimeBefore = CompareTimeNow;
         CompareTimeNow = DateTime.ParseExact(_string, formatString, null);
-        // This matches on every frame within that game second, so the flag stops a fade being
-        // started again each frame.
-        if (CompareTime_9_00 == CompareTimeNow)
+        // Matches when the clock reaches or steps over that second since the last frame, also when
+        // a frame moves it by more than one second, and on every frame within that game second, so
+        // the flag stops a fade being started again each frame.
+        if (CompareTimeBefore.TimeOfDay <= CompareTime_9_00.TimeOfDay && CompareTime_9_00.TimeOfDay <= CompareTimeNow.TimeOfDay)
         {
             if (!sunToYellowHappening)
             {
@@ -82,7 +86,7 @@ public class SunColor : MonoBehaviour
                 StartCoroutine(Coroutine);
             }
         }
-        if(CompareTime_18_00 == CompareTimeNow)
+        if(CompareTimeBefore.TimeOfDay <= CompareTime_18_00.TimeOfDay && CompareTime_18_00.TimeOfDay <= CompareTimeNow.TimeOfDay)
         {
             if (!sunToRedHappening)
             {

@@ -78,16 +78,18 @@ public class HostJobTests : SceneTest
         Assert.Equal(grass.color.g, grass.color.b);
     }
 
-    // Local solar noon, and after midnight and in the evening, which fall in other azimuth quadrants.
+    // Local solar noon, and after midnight and in the evening, which fall in other azimuth quadrants;
+    // in May, away from the solstice, the declination follows the ecliptic longitude.
     [Theory]
-    [InlineData(10, 13, 55.07, 179.4)]
-    [InlineData(0, 0, -5.27, 24.2)]
-    [InlineData(20, 0, -3.53, 329.4)]
-    public void Sun_position_for_Tartu_at_the_june_solstice(int hour, int minute, double altitude, double azimuth)
+    [InlineData(6, 21, 10, 13, 55.07, 179.4)]
+    [InlineData(6, 21, 0, 0, -5.27, 24.2)]
+    [InlineData(6, 21, 20, 0, -3.53, 329.4)]
+    [InlineData(5, 5, 10, 10, 47.94, 180.1)]
+    public void Sun_position_for_Tartu(int month, int day, int hour, int minute, double altitude, double azimuth)
     {
         double az, alt;
-        SunPosition.CalculateSunPosition(new DateTime(2026, 6, 21, hour, minute, 0, DateTimeKind.Utc), 58.38, 26.72, out az, out alt);
-        Assert.Equal(altitude, alt * 180 / Math.PI, 1.5);
+        SunPosition.CalculateSunPosition(new DateTime(2026, month, day, hour, minute, 0, DateTimeKind.Utc), 58.38, 26.72, out az, out alt);
+        Assert.Equal(altitude, alt * 180 / Math.PI, 0.3);
         Assert.Equal(azimuth, az * 180 / Math.PI, 3.0);
     }
 }

@@ -140,6 +140,14 @@ public class WeatherTests : SceneTest
         Assert.Equal(Color.Lerp(Color.white, target, p).g, c.g, 1e-5f);
     }
 
+    [Fact]
+    public void Sun_fade_starts_when_a_frame_steps_over_nine()
+    {
+        startScene(() => { var t = find<TimeManager>("Passivescripts"); t.startTime = "08:59:50"; t.timeScaleMultiplier = 60; });
+        Engine.Advance(0.25f);
+        Assert.True(logged("Starting SunToYellow"));
+    }
+
     [Theory]
     [InlineData("F1", 65)]
     [InlineData("F2", 230)]
