@@ -28,9 +28,9 @@ public class RoomData
         {
             foreach (string time in times)
             {
-                // Exact string match, so a start stored without the " UTC+2" suffix never matches;
-                // returns null when nothing matches.
-                if (subject.start == time)
+                // The subject starting at the asked standard slot time, matched exactly, so a start
+                // stored without the " UTC+2" suffix never matches; returns null when nothing matches.
+                if (subject.start == time && time == startTime)
                 {
                     return subject;
                 }

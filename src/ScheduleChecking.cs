@@ -14,6 +14,8 @@ public class ScheduleChecking : MonoBehaviour
     public string file;
 
     private List<Destination> whereToSpawn;
+
+    private string lastCheckedMinute;
     
     // Start is called before the first frame update
     private void Start()
@@ -44,16 +46,16 @@ public class ScheduleChecking : MonoBehaviour
     {
         while (true)
         {
-
+            // TimeOfDay formats as "hh:mm:ss...", so the first five characters give "HH:mm", e.g.
+            // "09:15", to compare with the lesson start. A minute already checked spawns no one again.
+            string minuteNow = DateTime.Now.TimeOfDay.ToString().Substring(0, 5);
             foreach (KeyValuePair<string, List<string>> temp in roomToDate)
             {
                 
                 foreach (string time in temp.Value)
                 {
                     Debug.Log("Doing stuff here too  " + time);
-                    // TimeOfDay formats as "hh:mm:ss...", so the first five characters give
-                    // "HH:mm", e.g. "09:15", to compare with the lesson start.
-                    if (DateTime.Now.TimeOfDay.ToString().Substring(0, 5).Equals(time))
+                    if (minuteNow.Equals(time) && minuteNow != lastCheckedMinute)
                     {
 
                         SpawnEducator(temp.Key, returnRandomSpawnPoint());
@@ -68,9 +70,9 @@ public class ScheduleChecking : MonoBehaviour
 
             }
 
-            // A 60 second wait can drift past a minute boundary, so a start minute can be skipped
-            // or matched twice.
-            yield return new WaitForSeconds(60f);
+            lastCheckedMinute = minuteNow;
+            // Waits until the next minute begins, so no start minute is skipped.
+            yield return new WaitForSeconds((float)(60 - DateTime.Now.TimeOfDay.TotalSeconds % 60));
 
         }
 
@@ -82,12 +84,17 @@ public class ScheduleChecking : MonoBehaviour
     public void SpawnEducator (string roomname, Destination spawnPoint)
     {
         Debug.Log(roomname);
+        // A room id that matches no scene object spawns no one and leaves the checks running.
+        GameObject roomObject = GameObject.Find(roomname);
+        if (roomObject == null)
+        {
+            return;
+        }
         Actor spawnedEducator = Instantiate(educator, spawnPoint.transform.position, Quaternion.identity);
 
         // The room is found by GameObject name, so the room id in the timetable must match the
-        // scene object name exactly. The path origin is a second random spawn point, not
-        // necessarily the one used for instantiation.
-        ActorPath path = RoomManager.instance.GiveEducatorPosition(returnRandomSpawnPoint(), GameObject.Find(roomname).GetComponent<Room>().roomWayPoint, spawnedEducator);
+        // scene object name exactly. The path starts at the spawn point used for instantiation.
+        ActorPath path = RoomManager.instance.GiveEducatorPosition(spawnPoint, roomObject.GetComponent<Room>().roomWayPoint, spawnedEducator);
 
 
         spawnedEducator.GetComponent<Actor>().setPath(path);

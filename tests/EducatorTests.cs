@@ -106,5 +106,8 @@ public class EducatorTests : SceneTest
         var lesson = new Subject { start = "14:15 UTC+2" };
         room.subjects.Add(lesson);
         Assert.Same(lesson, room.getSubjectAt("14:15 UTC+2"));
+        // The lesson at the asked time, not an earlier one.
+        room.subjects.Insert(0, new Subject { start = "08:15 UTC+2" });
+        Assert.Same(lesson, room.getSubjectAt("14:15 UTC+2"));
     }
 }
