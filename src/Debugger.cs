@@ -40,9 +40,10 @@ public class Debugger : MonoBehaviour
             if (Input.GetKeyDown("r"))
             {
                 // Pressing r forces a 60 second gap between scenario steps and turns on looping,
-                // overriding inspector values.
+                // overriding inspector values. A running scenario is stopped, so only one loop runs.
                 timeBetweenCalls = 60;
                 loopTestScenario = true;
+                CancelInvoke();
                 startASmallScenario();
             }
 

@@ -48,6 +48,7 @@ public class RoomManager : MonoBehaviour
         } else if (instance != this) 
         {
             Destroy(gameObject);
+            return;
         }
         
         // when all the information is fed in start caching all possible path between destinations

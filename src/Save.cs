@@ -34,6 +34,7 @@ public class Save : MonoBehaviour
         var Bytes = Image.EncodeToPNG();
         // Every save overwrites the same file.
         System.IO.File.WriteAllBytes(Application.persistentDataPath + "/SnowDepth.png", Bytes);
+        Destroy(Image);
     }
 
     /// <summary>
@@ -62,5 +63,12 @@ public class Save : MonoBehaviour
 
     private void Update()
     {
+    }
+
+    // The 8k render textures are released with the component.
+    private void OnDestroy()
+    {
+        color.Release();
+        depth.Release();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (not Unity): the host's side. It loads a scene that the host put together
 // in code (Play), runs frames (Step), presses keys and unloads the scene, with the order of calls that the
 // project's scripts rely on: Awake, Start before the first Update, Update, Invoke, coroutines,
-// OnRenderImage, end of frame.
+// OnRenderImage, end of frame, OnDestroy when an object is destroyed or the scene unloaded.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -157,7 +157,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls a message method by name; an exception is logged and ends only that call.</summary>
-        static void call(Component c, string name, params object[] args)
+        internal static void call(Component c, string name, params object[] args)
         {
             var method = findMethod(c.GetType(), name);
             if (method == null) return;

@@ -99,6 +99,8 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke(this, methodName, Time.time + time)); }
+
+        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
     }
 
     public sealed class GameObject : Object
@@ -178,7 +180,11 @@ namespace UnityEngine
         {
             if (detach && transform.parent != null) transform.parent.children.Remove(transform);
             foreach (var child in transform.children.ToArray()) child.gameObject.destroyTree(false);
-            foreach (var c in components) c.destroyed = true;
+            foreach (var c in components)
+            {
+                if (c.awoken && !c.destroyed) Engine.call(c, "OnDestroy");
+                c.destroyed = true;
+            }
             destroyed = true;
             Engine.objects.Remove(this);
         }

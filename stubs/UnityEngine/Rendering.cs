@@ -149,6 +149,7 @@ namespace UnityEngine
 
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
         public static void ReleaseTemporary(RenderTexture temp) { temp.pixels = null; }
+        public void Release() { pixels = null; }
     }
 
     public class Texture2D : Texture
