@@ -32,33 +32,33 @@ public class Destination : MonoBehaviour
     */
     public void addAsOutGoingPaths(List<Destination> destinations, bool addGroupPathToo)
     {
-        foreach (Destination floorTwoD in destinations)
+        foreach (Destination destination in destinations)
         {
-            addAsOutGoingPath(floorTwoD, addGroupPathToo);
+            addAsOutGoingPath(destination, addGroupPathToo);
         }
     }
 
     public void addAsOutGoingPaths(List<Despawn> destinations, bool addGroupPathToo)
     {
-        foreach (Destination floorTwoD in destinations)
+        foreach (Destination destination in destinations)
         {
-            addAsOutGoingPath(floorTwoD, addGroupPathToo);
+            addAsOutGoingPath(destination, addGroupPathToo);
         }
     }
 
     public void addAsOutGoingPaths(List<Room> destinations, bool addGroupPathToo)
     {
-        foreach (Room floorTwoR in destinations)
+        foreach (Room room in destinations)
         {
-            addAsOutGoingPath(floorTwoR.getRoomEntrance(), addGroupPathToo);
+            addAsOutGoingPath(room.getRoomEntrance(), addGroupPathToo);
         }
     }
 
     public void addAsOutGoingPaths(List<StairWaypoint> destinations, bool addGroupPathToo)
     {
-        foreach (Destination floorTWOW in destinations)
+        foreach (Destination stairWaypoint in destinations)
         {
-            addAsOutGoingPath(floorTWOW, addGroupPathToo);
+            addAsOutGoingPath(stairWaypoint, addGroupPathToo);
         }
     }
 
@@ -68,17 +68,17 @@ public class Destination : MonoBehaviour
         // Agent type 0 is used for single actors.
         navArea.areaMask = NavMesh.AllAreas;
         navArea.agentTypeID = 0;
-        Vector3 pos2 = destination.getPos();
+        Vector3 endPos = destination.getPos();
         if (destination.randomizeLocation)
         {
             // The random offset is drawn once at caching time, so every cached path to this
             // destination ends at that same spot.
             Vector2 vrand = destination.randomCircleRadius * Random.insideUnitCircle;
-            pos2 += new Vector3(vrand.x, 0, vrand.y);
+            endPos += new Vector3(vrand.x, 0, vrand.y);
         }
 
         NavMeshPath path = new NavMeshPath();
-        if (!NavMesh.CalculatePath(getPos(), pos2, navArea, path))
+        if (!NavMesh.CalculatePath(getPos(), endPos, navArea, path))
         {
             return false;
         }
@@ -94,7 +94,7 @@ public class Destination : MonoBehaviour
         //the agent is different to actors thus, has to be cached seperately
         navArea.agentTypeID = RoomManager.instance.spawnPoints[0].groupPrefab.navMeshAgent.agentTypeID;
         NavMeshPath groupPath = new NavMeshPath();
-        if (!NavMesh.CalculatePath(getPos(), pos2, navArea, groupPath))
+        if (!NavMesh.CalculatePath(getPos(), endPos, navArea, groupPath))
         {
             // A failed group path still leaves the single-actor path stored.
             return false;

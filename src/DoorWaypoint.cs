@@ -74,8 +74,8 @@ public class DoorWaypoint : Destination
             actor.updatePath();
             var nextDest = actor.getPath().movingTowards.transform;
             // The integer Range excludes its upper bound, giving an index from 0 to 8.
-            var prob = Random.Range(0, groupSizes.Length);
-            var size = groupSizes[prob];
+            var sizeIndex = Random.Range(0, groupSizes.Length);
+            var size = groupSizes[sizeIndex];
             ActorGroup theGroup;
 
             // Wait for other group members

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class LerpController
 {
-    private Color current2;
+    private Color startColor;
 
     private float smoothness = 0.1f;
     /// <summary>
@@ -18,7 +18,7 @@ public class LerpController
     {
         // The start colour is kept so the lerp runs from a fixed origin, not the colour already
         // changed.
-        current2 = current.color;
+        startColor = current.color;
 
         // wait for certain seconds with grass still before the change starts
         yield return new WaitForSeconds(420);
@@ -30,7 +30,7 @@ public class LerpController
         // change material color
         while (progress < 1)
         {
-            current.color = Color.Lerp(current2, snow.color, progress);
+            current.color = Color.Lerp(startColor, snow.color, progress);
 
             progress += increment;
 
@@ -41,7 +41,7 @@ public class LerpController
     // same as before but for snow gradually melting 
     public IEnumerator LerpColor_toGrass(Material current, Material grass)
     {
-        current2 = current.color;
+        startColor = current.color;
         yield return new WaitForSeconds(420);
 
         float progress = 0;
@@ -49,7 +49,7 @@ public class LerpController
 
         while (progress < 1)
         {
-            current.color = Color.Lerp(current2, grass.color, progress);
+            current.color = Color.Lerp(startColor, grass.color, progress);
 
             progress += increment;
 

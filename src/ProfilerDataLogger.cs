@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 public class ProfilerDataLogger : MonoBehaviour
 {
-    private int frameCount;
+    private int fileIndex;
     void Update()
     {
 
@@ -14,7 +14,7 @@ public class ProfilerDataLogger : MonoBehaviour
         {
             // Ctrl+L restarts logging from file 0, overwriting earlier logs.
             StopAllCoroutines();
-            frameCount = 0;
+            fileIndex = 0;
             StartCoroutine(DataLogger());
         }
        
@@ -30,7 +30,7 @@ public class ProfilerDataLogger : MonoBehaviour
         while(true)
         {
 
-            string filepath = "Assets/Data/Profiler" + frameCount + ".log";
+            string filepath = "Assets/Data/Profiler" + fileIndex + ".log";
             Profiler.logFile = filepath;
             Profiler.enableBinaryLog = true;
             Profiler.enabled = true;
@@ -45,7 +45,7 @@ public class ProfilerDataLogger : MonoBehaviour
                 }
             }
 
-            frameCount++;
+            fileIndex++;
         }
     }
 

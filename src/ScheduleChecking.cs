@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class ScheduleChecking : MonoBehaviour
 {
-    private SubjectType RST;
+    private SubjectType subjectType;
 
     private Dictionary<string, List<string>> roomToDate;
         
@@ -21,11 +21,11 @@ public class ScheduleChecking : MonoBehaviour
     private void Start()
     {
 
-        RST = new SubjectType();
+        subjectType = new SubjectType();
 
         // Keys are room object names, values are start times as "HH:mm" for today's weekday only;
         // the dictionary is loaded once at start and is empty if the file is missing.
-        roomToDate = RST.FileReader(Application.dataPath + "/data/timetable.json");
+        roomToDate = subjectType.FileReader(Application.dataPath + "/data/timetable.json");
 
         initSpawns();
 
@@ -49,16 +49,16 @@ public class ScheduleChecking : MonoBehaviour
             // TimeOfDay formats as "hh:mm:ss...", so the first five characters give "HH:mm", e.g.
             // "09:15", to compare with the lesson start. A minute already checked spawns no one again.
             string minuteNow = DateTime.Now.TimeOfDay.ToString().Substring(0, 5);
-            foreach (KeyValuePair<string, List<string>> temp in roomToDate)
+            foreach (KeyValuePair<string, List<string>> roomTimes in roomToDate)
             {
                 
-                foreach (string time in temp.Value)
+                foreach (string time in roomTimes.Value)
                 {
                     Debug.Log("Doing stuff here too  " + time);
                     if (minuteNow.Equals(time) && minuteNow != lastCheckedMinute)
                     {
 
-                        SpawnEducator(temp.Key, returnRandomSpawnPoint());
+                        SpawnEducator(roomTimes.Key, returnRandomSpawnPoint());
 
                         // Spawns at most one educator per room per check, even if several lessons
                         // share that start time.

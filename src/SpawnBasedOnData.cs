@@ -65,9 +65,9 @@ public class SpawnBasedOnData : MonoBehaviour
             // Room names must be unique across both floors, because Add throws on a duplicate key.
             nameToRoom.Add(r.name, r);
         }
-        foreach (Room r2 in RoomManager.instance.secondFloorRooms)
+        foreach (Room r in RoomManager.instance.secondFloorRooms)
         {
-            nameToRoom.Add(r2.name, r2);
+            nameToRoom.Add(r.name, r);
         }
     }
 

@@ -70,9 +70,9 @@ public class SunColor : MonoBehaviour
             seconds = time.Seconds.ToString();
         }
 
-        string _string = hours + "*" + minutes + "*" + seconds;
+        string timeString = hours + "*" + minutes + "*" + seconds;
         CompareTimeBefore = CompareTimeNow;
-        CompareTimeNow = DateTime.ParseExact(_string, formatString, null);
+        CompareTimeNow = DateTime.ParseExact(timeString, formatString, null);
         // Matches when the clock reaches or steps over that second since the last frame, also when
         // a frame moves it by more than one second, and on every frame within that game second, so
         // the flag stops a fade being started again each frame.

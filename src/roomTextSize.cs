@@ -4,13 +4,13 @@ using UnityEngine;
 public class roomTextSize : MonoBehaviour
 {
     public GameObject subject;
-    Text mtext;
-    Text mtext2;
+    Text subjectText;
+    Text label;
 
     // Use this for initialization
     void Start()
     {
-        mtext2 = GetComponent<Text>();
+        label = GetComponent<Text>();
     }
 
     // Update is called once per frame
@@ -18,7 +18,7 @@ public class roomTextSize : MonoBehaviour
     {
         // Copies the size best fit actually chose for the subject's first Text each frame, so both
         // labels stay the same size.
-        mtext = subject.GetComponents<Text>()[0];
-        mtext2.fontSize = mtext.cachedTextGenerator.fontSizeUsedForBestFit;
+        subjectText = subject.GetComponents<Text>()[0];
+        label.fontSize = subjectText.cachedTextGenerator.fontSizeUsedForBestFit;
     }
 }
