@@ -189,7 +189,7 @@ public class Debugger : MonoBehaviour
     {
         // Floor 1 or 2 picks a random removal room on that floor as the common destination for
         // everyone in the room.
-        room.removeStudentsFromRoom(room.actorsInRoom(), (Destination)rm.GetRandomRemoveRoomOnFloor(floor));
+        room.removeStudentsFromRoom(room.actorsInRoom(), rm.GetRandomRemoveRoomOnFloor(floor));
     }
 
     public void setActorsInRoom()

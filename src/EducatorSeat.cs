@@ -30,8 +30,8 @@ public class EducatorSeat : Destination
         educator.enabled = true;
         actorHasSatDown = false;
         //assigns the new destination to the Actor.
-        educator.GetComponent<Actor>().setPath(destinationToGo);
-        educator.GetComponent<Actor>().goToNextDestination(false);
+        educator.setPath(destinationToGo);
+        educator.goToNextDestination(false);
         // Cleared so the seat can take the next educator.
         educator = null;
     }

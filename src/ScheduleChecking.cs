@@ -97,8 +97,8 @@ public class ScheduleChecking : MonoBehaviour
         ActorPath path = RoomManager.instance.GiveEducatorPosition(spawnPoint, roomObject.GetComponent<Room>().roomWayPoint, spawnedEducator);
 
 
-        spawnedEducator.GetComponent<Actor>().setPath(path);
-        spawnedEducator.GetComponent<Actor>().goToNextDestination(false);
+        spawnedEducator.setPath(path);
+        spawnedEducator.goToNextDestination(false);
     }
 
     public Destination returnRandomSpawnPoint()

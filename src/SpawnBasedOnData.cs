@@ -216,8 +216,7 @@ public class SpawnBasedOnData : MonoBehaviour
             int toAddAmount = toAdd[roomToChange];
             if (toAddAmount > 0)
             {
-                int cachedValue = toAddAmount;
-                StartCoroutine(SpawnSlowly(nameToRoom[roomToChange], cachedValue));
+                StartCoroutine(SpawnSlowly(nameToRoom[roomToChange], toAddAmount));
                 // Rooms handed to SpawnSlowly are dropped here. The whole dictionary is reset
                 // below anyway.
                 toAdd.Remove(roomToChange);

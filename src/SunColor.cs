@@ -32,10 +32,8 @@ public class SunColor : MonoBehaviour
     {
         _timeManager = FindObjectOfType<TimeManager>();
         SunClr = sun.color;
-        string _9_00 = "09*00*00";
-        string _18_00 = "18*00*00";
-        CompareTime_9_00 = DateTime.ParseExact(_9_00, formatString, null);
-        CompareTime_18_00 = DateTime.ParseExact(_18_00, formatString, null);       
+        CompareTime_9_00 = DateTime.ParseExact("09*00*00", formatString, null);
+        CompareTime_18_00 = DateTime.ParseExact("18*00*00", formatString, null);       
         CompareTimeNow = _timeManager.GetTime();
     }
 

@@ -243,7 +243,7 @@ public class WeatherLoad : MonoBehaviour
             mat.NoRain(WaterRate / Smoothness);
         }
         // Example: all = 20 gives 1 - 20/200 = 0.9, and all = 100 gives 0.5.
-        float target = 1 - Convert.ToSingle(weather.clouds.all) / 200;
+        float target = 1 - weather.clouds.all / 200f;
         cloudCoroutine = StartCoroutine(ChangeClouds(sun.intensity, target));
 
     }
@@ -284,11 +284,9 @@ public class WeatherLoad : MonoBehaviour
             System.Random rnd = new System.Random();
             // Next(1, 101) gives 1 to 100 seconds between flashes.
             int time = rnd.Next(1, 101);
-            SunCollor col = new SunCollor();
-            IEnumerator coroutineLightning = col.lightning(sun);
             // Started without waiting on it, so the next interval counts from the start of the
             // flash.
-            StartCoroutine(coroutineLightning);
+            StartCoroutine(new SunCollor().lightning(sun));
             yield return new WaitForSeconds(time);
         }
        

@@ -30,14 +30,14 @@ namespace Rennomex
 			double siderealTimeHours = 6.6974 + 2400.0513 * julianCenturies;
 
 			// 366.2422 / 365.2422 ≈ 1.00274 converts solar hours to sidereal hours.
-			double siderealTimeUT = siderealTimeHours + (366.2422 / 365.2422) * (double)dateTime.TimeOfDay.TotalHours;
+			double siderealTimeUT = siderealTimeHours + (366.2422 / 365.2422) * dateTime.TimeOfDay.TotalHours;
 
 			// Hours times 15 gives degrees; adding east-positive longitude gives local sidereal
 			// time.
 			double siderealTime = siderealTimeUT * 15 + longitude;
 
 			// Refine to number of days (fractional) to specific time.
-			julianDate += (double)dateTime.TimeOfDay.TotalHours / 24.0;
+			julianDate += dateTime.TimeOfDay.TotalHours / 24.0;
 			julianCenturies = julianDate / 36525.0;
 
 			// Solar Coordinates
